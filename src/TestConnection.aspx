@@ -1,0 +1,2 @@
+<%@ Page Language="C#" AutoEventWireup="false" Inherits="MyNewsList.NewsList" %>
+<% TestConnection(); %>

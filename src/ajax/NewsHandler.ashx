@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="NewsHandler.ashx.cs" Class="MyNewsList.ajax.NewsHandler" %>
