@@ -17,10 +17,10 @@ namespace MyNewsList
         public static string connectionString = WebConfigurationManager.ConnectionStrings["NewsConnection"].ToString();
         protected string pagecount;
         /// <summary>
-        /// This static field is shared by all requests. Each method replaces it with a new
-        /// connection before use.
+        /// Each request has a page instance of its own, and so a connection of its own. Each
+        /// method replaces it with a new connection before use.
         /// </summary>
-        public static OleDbConnection conn;
+        public OleDbConnection conn;
         
 
         protected void Page_Load(object sender, EventArgs e)

@@ -48,7 +48,10 @@ handler_pages() {
 list_page() {
     local page=$(curl -s -w '%{http_code}' "http://127.0.0.1:18080/NewsList.aspx")
     [[ $page == *200 ]] && grep -q '<form method="post" action="NewsList.aspx" id="form1">' <<< "$page" &&
-    grep -q 'var count = parseInt("23", 10)' <<< "$page"
+    grep -q 'var count = parseInt("23", 10)' <<< "$page" &&
+    # 200 loads, 20 at a time: each must use a connection of its own.
+    mkdir "$site/loads" && seq 200 | xargs -P 20 -I{} curl -s -o "$site/loads/{}" "http://127.0.0.1:18080/NewsList.aspx" &&
+    [ "$(grep -l 'var count = parseInt("23", 10)' "$site"/loads/* | wc -l)" = 200 ]
 }
 
 check "NewsHandler gives pages of 10 as JSON" handler_pages

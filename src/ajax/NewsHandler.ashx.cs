@@ -34,7 +34,7 @@ namespace MyNewsList.ajax
             //逐个处理请求，并格式化返回结果
             int page_no; //需要加载的分页的页码
             bool isNum = Int32.TryParse(context.Request["pageno"],out page_no); //转换页码为int
-            string orderBy= context.Request["orderby"].ToString(); //排序字段
+            string orderBy= context.Request["orderby"]; //排序字段
             DataTable data = new DataTable(); // 用于接收从数据库层返回的datatable
             DataTable newdata = new DataTable();//用于存储修改后的datatable
 
@@ -110,7 +110,7 @@ namespace MyNewsList.ajax
 
                 //纠正页码
                 if (pageindex > pagecount)
-                    pageindex = pagecount;
+                    pageindex = Math.Max(pagecount, 1);
 
                 //第二次读取数据库，获得全数据的datatable表
                 //在表中筛选需要的分页数据进入最终反馈的表
@@ -133,7 +133,6 @@ namespace MyNewsList.ajax
                     dt.Rows.Add(tmpTable.Rows[pagesize * (pageindex - 1) + i].ItemArray);
                 }
             }
-            catch (Exception ex) { }
             finally
             {
                 //关闭数据库连接
