@@ -33,10 +33,9 @@ namespace MyNewsList.ajax
 
             //逐个处理请求，并格式化返回结果
             int page_no; //需要加载的分页的页码
-            bool isNum = Int32.TryParse(context.Request["pageno"],out page_no); //转换页码为int
+            Int32.TryParse(context.Request["pageno"],out page_no); //转换页码为int
             string orderBy= context.Request["orderby"]; //排序字段
             DataTable data = new DataTable(); // 用于接收从数据库层返回的datatable
-            DataTable newdata = new DataTable();//用于存储修改后的datatable
 
             // Each page holds 10 articles. If orderby is not a single word, PageData returns an
             // empty table, and the response is an empty News array.
