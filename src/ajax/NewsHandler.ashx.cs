@@ -74,7 +74,7 @@ namespace MyNewsList.ajax
         /// <returns>返回新闻列表</returns>
         public DataTable PageData(int pageindex, int pagesize, string table, string orderby)
         {
-            //1.根据所有参数，生成连接数据库的字符串connString
+            //根据所有参数，生成连接数据库的字符串connString
             string connString = WebConfigurationManager.ConnectionStrings["NewsConnection"].ToString();
 
             //纠正页码
