@@ -21,8 +21,8 @@ SITE=$site PORT=18080 FASTCGI_PORT=19000 bash start.sh > "$site.log" 2>&1 &
 server=$!
 trap 'kill $server; wait; rm -rf "$site" "$site.log"' EXIT
 get() { curl -s "http://127.0.0.1:18080/$1"; }
-for _ in {1..120}; do
-    get "TestConnection.aspx" | grep -q . && break
+for _ in {1..120}; do # nginx answers 502 until fastcgi-mono-server4 is up
+    curl -sf -o /dev/null "http://127.0.0.1:18080/TestConnection.aspx" && break
     sleep 1
 done
 
@@ -67,5 +67,6 @@ broken_list_page() {
 check "NewsList.aspx without a database writes the error and count 0" broken_list_page
 check "TestConnection.aspx without a database gives the reason" grep -q "连接失败，错误原因：." <(get TestConnection.aspx)
 
+[ $failed = 0 ] || cat "$site.log"
 echo "$passed passed, $failed failed"
 [ $failed = 0 ]
